@@ -91,7 +91,7 @@ internal sealed class ActivationForm : Form
         UpdateExpiryLabel();
         Refresh();
 
-        await System.Threading.Tasks.Task.Delay(800);
+        await Task.Delay(800);
         DialogResult = DialogResult.OK;
         Close();
     }
